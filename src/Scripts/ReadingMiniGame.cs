@@ -86,7 +86,7 @@ public class ReadingMiniGame : MonoBehaviour
             SetIndicator(promptIndicator, true);
             yield return new WaitForSeconds(flashDuration);
             SetIndicator(promptIndicator, false);
-            yield return new WaitForSeconds(pattern[i]);
+            yield return new WaitForSeconds(pattern[i] - flashDuration);
         }
     }
 
