@@ -19,7 +19,7 @@ public static class Game
     public static void Click(string name)
     {
         Assert.True(Host.Click(name), $"no active button {name}");
-        Host.Step();
+        Host.Step(2);
     }
 
     public static void Press(KeyCode key)
