@@ -70,8 +70,9 @@ public static class Program
             if (image != null && image.enabled && (image.type == Image.Type.Filled || image.sprite != null))
                 Console.WriteLine($"  image {obj.name}: {(image.sprite != null ? image.sprite.name : "-")}{(image.type == Image.Type.Filled ? $" fill {image.fillAmount:0.00}" : "")}");
 
-            if (obj.GetComponent<Rigidbody2D>() != null || obj.GetComponent<Note>() != null || obj.name.StartsWith("BgTile"))
-                Console.WriteLine($"  at {obj.name}: ({obj.transform.position.x:0.00}, {obj.transform.position.y:0.00})");
+            SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
+            if (sr != null && sr.enabled)
+                Console.WriteLine($"  at {obj.name}: ({obj.transform.position.x:0.00}, {obj.transform.position.y:0.00}) scale {obj.transform.localScale.x:0.00} {(sr.sprite != null ? sr.sprite.name : "")}");
         }
     }
 }

@@ -37,6 +37,7 @@ public class TextSystem : DontDestroySingleton<TextSystem>, IGameSetUp
         }
 
         Dictionary<string, string> uiTextDict = TextDB.instance.uiTextDict[nowLanguageType];
+        textList.RemoveAll(text => text == null); // 씬이 바뀌며 파괴된 텍스트 제외
 
         for (int i = 0; i < textList.Count; i++)
         {
