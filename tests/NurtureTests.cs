@@ -27,7 +27,7 @@ public class NurtureTests
     public static float FillOf(string name) => Game.Named(name).GetComponent<Image>().fillAmount;
     public static bool Active(string name) => Game.Named(name)?.activeInHierarchy == true;
 
-    public static void Until(Func<bool> done, int maxFrames = 3000)
+    private static void Until(Func<bool> done, int maxFrames = 3000)
     {
         for (int i = 0; !done(); i++)
         {
