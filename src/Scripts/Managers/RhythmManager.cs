@@ -159,9 +159,6 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
 
     private void ShowReward(int slotIdx, RewardType type, int cnt)
     {
-        if (slotIdx >= rewardSlotList.Count)
-            return;
-
         rewardSlotList[slotIdx].gameObject.SetActive(true);
         rewardSlotList[slotIdx].SetUp(type, (RewardItemType)stageCategoryType, cnt);
     }
