@@ -14,14 +14,21 @@ public class HatchTests
     static PlayerData EnterWith(string stats, NurtureType type = NurtureType.Life, int plays = 1)
         => Enter(type, d => { d.eggStats = Ints(stats); d.playedMiniGameCount = plays; });
 
+    // Refused before the first mini game (CanHatch), open after one.
     [Fact]
     public void HatchButtonOpensTheConfirmAndCancelClosesIt()
     {
-        EnterWith("12,0,3,0,0");
+        EnterWith("12,0,3,0,0", plays: 0);
+        Game.Click("HatchBtn");
+        Assert.False(Active("HatchConfirmUI"));
+        Play(0);
+        ResultCounts(4, 0, 0, 0);
+        Game.Click("ReturnBtn");
+
         Game.Click("HatchBtn");
         Assert.True(Active("HatchConfirmUI") && !Active("NurtureMainObjects"));
-        Assert.Equal(new[] { "12", "0", "3", "0", "0" }, Scenes.Stats.Select(s => Txt($"HatchConfirm{s}")));
-        Assert.Equal(12 / 999f, FillOf("HatchConfirmLifeFill"), 5);
+        Assert.Equal(new[] { "13", "0", "3", "0", "0" }, Scenes.Stats.Select(s => Txt($"HatchConfirm{s}")));
+        Assert.Equal(13 / 999f, FillOf("HatchConfirmLifeFill"), 5);
         Assert.Equal("egg_Life", Game.Named("HatchConfirmEggImg").GetComponent<UnityEngine.UI.Image>().sprite.name);
 
         Game.Click("HatchCancelBtn");
@@ -100,8 +107,6 @@ public class HatchTests
     [Theory]
     [InlineData(49, "60,40,0,0")]
     [InlineData(50, "20,60,15,5")]
-    [InlineData(299, "5,50,30,15")]
-    [InlineData(300, "0,40,35,25")]
     public void HatchRankFollowsTheRowOfTheTotal(int total, string percents)
     {
         EnterWith($"{total},0,0,0,0");

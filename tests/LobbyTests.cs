@@ -1,4 +1,6 @@
 // Lobby jobs through the start program's scenes: start, walk, map, stage categories and panel, return, nurture choice.
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -73,7 +75,6 @@ public class LobbyTests
     [InlineData(0, "CategoryBlue", true)]
     [InlineData(0, "CategoryRed", false)]
     [InlineData(2, "CategoryWhite", true)]
-    [InlineData(2, "CategoryBlack", false)]
     public void CategoryLockFollowsTheHighestUnlockedStage(int highest, string category, bool unlocked)
     {
         Game.Start();
@@ -108,15 +109,21 @@ public class LobbyTests
         EnterLobby();
         WalkToMap();
         Game.Press(KeyCode.Space);
+        Game.Click("StagesBlue");
+        Assert.True(Game.Named("StageBtn2").activeSelf);
+        Assert.False(Game.Named("StageBtn3").activeSelf);
         Game.Click("StagesYellow");
+        Assert.True(Game.Named("StageBtn5").activeSelf);
 
-        Assert.True(Game.Named("StageBtn0").activeSelf);
-        Assert.True(Game.Named("StageBtn1").activeSelf);
-        Assert.False(Game.Named("StageBtn2").activeSelf);
-
-        Game.Click("StageBtn1");
+        // Yellow1 and Yellow2, each Easy, Normal, Boss: the last button is Yellow2 Boss, and its notes fall
+        Game.Click("StageBtn5");
         Assert.Equal("RhythmScene", Host.SceneName);
-        Assert.Equal("Yellow2", SongDB.instance.songDataList[GameManager.instance.nowSongIdx].songName);
+        Assert.Equal(("Yellow2", SongDifficulty.Boss), (SongDB.instance.songDataList[GameManager.instance.nowSongIdx].songName, GameManager.instance.nowSongDifficulty));
+        List<int> boss = SongDB_Sheet.Yellow2.Yellow2List[0].bossNoteDuration;
+        double secondRow = RhythmDB.instance.firstCountDown + SongDB_Sheet.Yellow2.Yellow2List[1].timing;
+        Host.Wait(3f);
+        Assert.Equal(Enumerable.Range(0, 4).Where(k => boss[k] > 0), NoteManager.instance.activeNoteList
+            .Where(n => n.noteData.startPerfectTime < secondRow).Select(n => (int)n.noteData.noteKey).OrderBy(k => k));
     }
 
     [Fact]

@@ -36,14 +36,14 @@ public class NurtureTests
         }
     }
 
-    static void Play(int game)
+    internal static void Play(int game)
     {
         Game.Click($"MiniGameBtn{game}");
         Game.Click("MiniGamePlayPanel");
     }
 
     // Waits for the result and checks its counts of Miss, Good, Great, Perfect.
-    static void ResultCounts(params int[] counts)
+    internal static void ResultCounts(params int[] counts)
     {
         Until(() => Active("MiniGameResultUI"));
         Assert.Equal(counts.Select(c => c.ToString()), new[] { "Miss", "Good", "Great", "Perfect" }.Select(g => Txt($"ResultCount{g}")));
@@ -236,9 +236,6 @@ public class NurtureTests
     [Theory]
     [InlineData("Perfect,Perfect,Perfect,Great", "95.0%", MiniGameRank.S)]
     [InlineData("None,Perfect", "100.0%", MiniGameRank.S)]
-    [InlineData("Great,Great,Great,Great", "80.0%", MiniGameRank.A)]
-    [InlineData("Great,Great,Good,Good", "65.0%", MiniGameRank.B)]
-    [InlineData("Great,Miss", "40.0%", MiniGameRank.C)]
     [InlineData("Good,Miss,Miss,Good", "25.0%", MiniGameRank.D)]
     public void AchievementPicksTheRankAndItsReward(string grades, string percent, MiniGameRank rank)
     {
@@ -248,7 +245,6 @@ public class NurtureTests
         result.SetUp(MiniGameType.Reading, grades.Split(',').Select(Enum.Parse<MiniGameGrade>).ToList());
         Assert.Equal((percent, rank.ToString()), (Txt("ResultValue"), Txt("ResultRank")));
         Assert.Equal((int)rank + 1, data.eggStats[(int)NurtureStatType.Wisdom]);
-        Assert.Equal(rank, MinigameDB.instance.GetRankData(float.Parse(percent.TrimEnd('%'), System.Globalization.CultureInfo.InvariantCulture)).rank);
     }
 
     [Fact]

@@ -79,7 +79,13 @@ public class RhythmTests
         Assert.True(note.transform.position.y < y);
 
         StepTo(first.startPerfectTime);
+        var sounds = new System.IO.StringWriter();
+        System.IO.TextWriter console = Console.Out;
+        Console.SetOut(sounds);
         Game.Press(Keys[(int)first.noteKey]);
+        Console.SetOut(console);
+        Assert.Contains($"[Sound] push_{first.noteKey}", sounds.ToString());
+        Assert.Contains("[Sound] judge_Perfect", sounds.ToString());
 
         Assert.DoesNotContain(note, NoteManager.instance.activeNoteList);
         Assert.False(note.gameObject.activeSelf);
@@ -87,7 +93,8 @@ public class RhythmTests
         Assert.Equal("1", Game.Named("ComboTxt").GetComponent<TMPro.TextMeshProUGUI>().text);
         TMPro.TextMeshProUGUI judgeText = Game.Named("JudgeTxt(Clone)").GetComponent<TMPro.TextMeshProUGUI>();
         Assert.Equal("PERFECT", judgeText.text);
-        Assert.Equal(Color.cyan.g, judgeText.color.g);
+        Assert.Equal(Color.cyan, new Color(judgeText.color.r, judgeText.color.g, judgeText.color.b));
+        Assert.InRange(judgeText.color.a, 0.9f, 1f);
         Assert.NotNull(Game.Named("HitEffectBlue(Clone)"));
     }
 
@@ -173,9 +180,10 @@ public class RhythmTests
     }
 
     [Theory]
-    [InlineData(0.0, 0, 1, 2, 3)]
-    [InlineData(0.1, 0, 0, 1, 2)]
-    public void AClearGrantsTheRewardRowsAndUnlocksTheNext(double offset, int highest, int eggs, int flowerMin, int flowerMax)
+    [InlineData(0.0, 0, 1, 2, 3, 1)]
+    [InlineData(0.1, 0, 0, 1, 2, 1)]
+    [InlineData(0.0, 2, 1, 2, 3, 2)]
+    public void AClearGrantsTheRewardRowsAndUnlocksTheNext(double offset, int highest, int eggs, int flowerMin, int flowerMax, int unlocked)
     {
         EnterStage(0, highest);
         AutoPlay(offset);
@@ -188,19 +196,11 @@ public class RhythmTests
         Assert.Equal(eggs == 1, Game.Named("EggSlot").activeSelf);
         Assert.Equal(data.currencies[0].ToString(), Game.Named("FlowerSlotCnt").GetComponent<TMPro.TextMeshProUGUI>().text);
         Assert.Equal("flower_Blue", Game.Named("FlowerSlotImg").GetComponent<UnityEngine.UI.Image>().sprite.name);
-        Assert.Equal(1, GameManager.instance.highestUnlockedStageIdx);
+        Assert.Equal(unlocked, GameManager.instance.highestUnlockedStageIdx);
 
         Game.Click("LobbyBtn");
         Assert.Equal("LobbyScene", Host.SceneName);
         Assert.Equal("lock_open", Game.Named("CategoryRedLock").GetComponent<UnityEngine.UI.Image>().sprite.name);
-    }
-
-    [Fact]
-    public void ClearingALowerCategoryUnlocksNothing()
-    {
-        EnterStage(0, 2);
-        AutoPlay(0);
-        Assert.Equal(2, GameManager.instance.highestUnlockedStageIdx);
     }
 
     [Fact]

@@ -1,12 +1,11 @@
 // LobbyScene: the walking player, the map zone with its stage map, the nurture choice and the return button.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    public const int StageButtonCount = 3;
-
     private static void BuildLobbyScene()
     {
         LobbyManager lobbyManager = Add<LobbyManager>("LobbyManager");
@@ -34,10 +33,12 @@ public static partial class Scenes
         GameObject mapUI = Obj("MapUI", canvas);
         interact.mapUI = mapUI;
 
-        // Stage map: one category button per StageCategoryType, one stage panel
+        // Stage map: one category button per StageCategoryType, one stage panel with a button per song and difficulty
+        List<SongDB_Sheet.SongData> songs = SongDB_Sheet.SongData.SongDataList;
+        int stageButtonCount = Enum.GetNames(typeof(StageCategoryType)).Max(type => songs.Where(song => song.songCategory == type).Sum(song => song.difficultyList.Count));
         StageChoosePanel stagePanel = Add<StageChoosePanel>("StagePanel", mapUI.transform);
         stagePanel.stageChooseBtnList = new List<StageChooseBtn>();
-        for (int i = 0; i < StageButtonCount; i++)
+        for (int i = 0; i < stageButtonCount; i++)
         {
             StageChooseBtn stageBtn = Add<StageChooseBtn>($"StageBtn{i}", stagePanel.transform);
             stageBtn.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(stageBtn.StageChooseBtnClick);
@@ -48,14 +49,14 @@ public static partial class Scenes
         StageCategoryChoosePanel categoryPanel = Add<StageCategoryChoosePanel>("StageCategoryChoosePanel", mapUI.transform);
         categoryPanel.stageCategoryDataList = new List<StageCategoryData>();
         categoryPanel.stageCategoryChooseBtnList = new List<StageCategoryChooseBtn>();
-        List<SongDB_Sheet.SongData> songs = SongDB_Sheet.SongData.SongDataList;
         foreach (StageCategoryType type in Enum.GetValues(typeof(StageCategoryType)))
         {
             StageCategoryData data = new StageCategoryData { stageCategoryType = type, categoryName = type.ToString(), stageList = new List<StageData>(), linkedStagePanel = stagePanel };
             for (int i = 0; i < songs.Count; i++)
             {
                 if (songs[i].songCategory == type.ToString())
-                    data.stageList.Add(new StageData { stageName = songs[i].songName, stageIdx = i, songDifficulty = SongDifficulty.Easy });
+                    foreach (string difficulty in songs[i].difficultyList)
+                        data.stageList.Add(new StageData { stageName = songs[i].songName, stageIdx = i, songDifficulty = Enum.Parse<SongDifficulty>(difficulty) });
             }
             categoryPanel.stageCategoryDataList.Add(data);
 

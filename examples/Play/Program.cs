@@ -72,7 +72,7 @@ public static class Program
 
             SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled)
-                Console.WriteLine($"  at {obj.name}: ({obj.transform.position.x:0.00}, {obj.transform.position.y:0.00}) scale {obj.transform.localScale.x:0.00} {(sr.sprite != null ? sr.sprite.name : "")}");
+                Console.WriteLine($"  at {obj.name}: ({obj.transform.position.x:0.00}, {obj.transform.position.y:0.00}) scale {obj.transform.localScale.x:0.00} {(sr.sprite != null ? sr.sprite.name : "")} flipX {sr.flipX}");
         }
     }
 }

@@ -21,7 +21,7 @@ public static partial class Scenes
             new ObjectPoolManager.PoolDataSet
             {
                 gameState = GameState.Nurture,
-                poolDataArr = Creatures().ConvertAll(c => new ObjectPoolManager.PoolData { init_count = 1, max_count = 2, keyType = c.key, obj = CreaturePrefab(c.key) }).ToArray(),
+                poolDataArr = Creatures().ConvertAll(c => new ObjectPoolManager.PoolData { init_count = 1, max_count = 2, keyType = c.key, obj = ShapePrefab(c.key, c.key) }).ToArray(),
             },
         };
 
@@ -45,13 +45,6 @@ public static partial class Scenes
         sr.sprite = Art("note");
         sr.size = new Vector2(1f, 0.3f);
         prefab.GetComponent<Note>().srNoteSprite = sr;
-        return prefab;
-    }
-
-    private static GameObject CreaturePrefab(string key)
-    {
-        GameObject prefab = Host.MakePrefab(key, typeof(SpriteRenderer));
-        prefab.GetComponent<SpriteRenderer>().sprite = Art(key);
         return prefab;
     }
 

@@ -93,7 +93,7 @@ public class NurtureMainUI : MonoBehaviour
     public void OnHatchClicked()
     {
         Debug.Log("1");
-        if (hatchConfirmUI != null)
+        if (hatchConfirmUI != null && Singleton<NurtureManager>.instance.CanHatch())
         {
             Debug.Log("2");
             hatchConfirmUI.OpenPopup();
