@@ -84,6 +84,11 @@ public class LobbyTests
         Game.Press(KeyCode.Space);
 
         Assert.Equal(unlocked ? "lock_open" : "lock_closed", Game.Named(category + "Lock").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        if (!unlocked)
+        {
+            Game.Click(category.Replace("Category", "Stages"));
+            Assert.False(Game.Named("StagePanel").activeSelf);
+        }
         Game.Click(category);
         Host.Step();
         Assert.Equal(unlocked ? "RhythmScene" : "LobbyScene", Host.SceneName);
@@ -106,7 +111,9 @@ public class LobbyTests
     [Fact]
     public void StagePanelShowsTheCategorysStagesAndStartsOne()
     {
-        EnterLobby();
+        Game.Start();
+        GameManager.instance.highestUnlockedStageIdx = (int)StageCategoryType.Yellow;
+        Game.Click("StartBtn");
         WalkToMap();
         Game.Press(KeyCode.Space);
         Game.Click("StagesBlue");

@@ -237,6 +237,7 @@ public class NurtureTests
     [InlineData("Perfect,Perfect,Perfect,Great", "95.0%", MiniGameRank.S)]
     [InlineData("None,Perfect", "100.0%", MiniGameRank.S)]
     [InlineData("Good,Miss,Miss,Good", "25.0%", MiniGameRank.D)]
+    [InlineData("Perfect,Great,Great,Great,Good,Good,Good,Good,Good,Good,Good,Good,Good,Good", "60.0%", MiniGameRank.B)]
     public void AchievementPicksTheRankAndItsReward(string grades, string percent, MiniGameRank rank)
     {
         PlayerData data = Enter();

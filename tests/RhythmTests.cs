@@ -148,6 +148,26 @@ public class RhythmTests
     }
 
     [Fact]
+    public void ALongNoteLetGoFarTooEarlyIsAMissAndTicksNoMore()
+    {
+        EnterStage(0);
+        NoteData longNote = Rhythm.nowSongDataList.SelectMany(t => t.noteDataList).First(n => n.noteType == NoteType.Long);
+        KeyCode key = Keys[(int)longNote.noteKey];
+        StepTo(longNote.startPerfectTime);
+        Host.Hold(key);
+        Host.Step();
+        Note note = NoteManager.instance.activeNoteList.First(n => n.isHitStart);
+        int score = PlayerManager.instance.characterData.Score, hp = PlayerManager.instance.characterData.Hp;
+
+        StepTo(longNote.startPerfectTime + 0.4);
+        Host.Release(key);
+        Host.Step();
+        StepTo(longNote.endPerfectTime);
+        Assert.DoesNotContain(note, NoteManager.instance.activeNoteList);
+        Assert.Equal((score, hp - 10), (PlayerManager.instance.characterData.Score, PlayerManager.instance.characterData.Hp));
+    }
+
+    [Fact]
     public void AMissedNoteCostsHpAndResetsTheCombo()
     {
         EnterStage(0);

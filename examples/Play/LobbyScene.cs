@@ -67,7 +67,7 @@ public static partial class Scenes
             categoryBtn.btnSprites = Arts("category_", "unlocked", "locked");
             categoryBtn.lockSprites = Arts("lock_", "open", "closed");
             categoryBtn.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(categoryBtn.StageCategoryChooseBtnClick);
-            Button($"Stages{type}", categoryBtn.transform, () => lobbyManager.ChangeStageCategory(data));
+            Button($"Stages{type}", categoryBtn.transform, () => { if (categoryBtn.lockType == StageLockType.Locked) categoryBtn.StageCategoryChooseBtnClick(); else lobbyManager.ChangeStageCategory(data); });
             categoryPanel.stageCategoryChooseBtnList.Add(categoryBtn);
         }
         lobbyManager.categoryPanel = categoryPanel;

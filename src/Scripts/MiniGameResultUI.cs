@@ -136,7 +136,7 @@ public class MiniGameResultUI : MonoBehaviour
             return 0f;
 
         float maxScore = judgedTryCount * maxWeight;
-        return Mathf.Clamp((weightedScore / maxScore) * 100f, 0f, 100f);
+        return Mathf.Clamp(Mathf.FloorToInt(weightedScore / maxScore * 1000f + 0.5f) / 10f, 0f, 100f); // 표시하는 0.1% 단위로 반올림
     }
 
     public void OnClickRetry()

@@ -249,6 +249,7 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
         // 롱노트 판정 위치는 끝나는 지점(endPerfectTime)
         double timeDiff = hitTime - note.noteData.endPerfectTime;
         JudgeType judge = GetJudge(timeDiff);
+        if (judge == JudgeType.UnTargetable) judge = JudgeType.Miss; // 너무 일찍 떼면 미스
 
         ProcessJudgeEnd(judge, noteIdx);
     }
