@@ -124,17 +124,23 @@ public class RhythmTests
         Assert.Null(Game.Named("HitEffectBlue(Clone)"));
     }
 
-    [Fact]
-    public void LongNoteTicksWhileHeldAndIsJudgedOnRelease()
+    // Enters the Blue stage and holds its first long note from its perfect start; returns the held note.
+    private static Note HoldFirstLongNote(out NoteData longNote, out KeyCode key)
     {
         EnterStage(0);
-        NoteData longNote = Rhythm.nowSongDataList.SelectMany(t => t.noteDataList).First(n => n.noteType == NoteType.Long);
-        KeyCode key = Keys[(int)longNote.noteKey];
+        longNote = Rhythm.nowSongDataList.SelectMany(t => t.noteDataList).First(n => n.noteType == NoteType.Long);
+        key = Keys[(int)longNote.noteKey];
         StepTo(longNote.startPerfectTime);
         Host.Hold(key);
         Host.Step();
+        return NoteManager.instance.activeNoteList.First(n => n.isHitStart);
+    }
+
+    [Fact]
+    public void LongNoteTicksWhileHeldAndIsJudgedOnRelease()
+    {
+        Note note = HoldFirstLongNote(out NoteData longNote, out KeyCode key);
         int score = PlayerManager.instance.characterData.Score;
-        Note note = NoteManager.instance.activeNoteList.First(n => n.isHitStart);
 
         StepTo(longNote.startPerfectTime + 1.05);
         Assert.Equal(score + 100, PlayerManager.instance.characterData.Score);
@@ -150,13 +156,7 @@ public class RhythmTests
     [Fact]
     public void ALongNoteLetGoFarTooEarlyIsAMissAndTicksNoMore()
     {
-        EnterStage(0);
-        NoteData longNote = Rhythm.nowSongDataList.SelectMany(t => t.noteDataList).First(n => n.noteType == NoteType.Long);
-        KeyCode key = Keys[(int)longNote.noteKey];
-        StepTo(longNote.startPerfectTime);
-        Host.Hold(key);
-        Host.Step();
-        Note note = NoteManager.instance.activeNoteList.First(n => n.isHitStart);
+        Note note = HoldFirstLongNote(out NoteData longNote, out KeyCode key);
         int score = PlayerManager.instance.characterData.Score, hp = PlayerManager.instance.characterData.Hp;
 
         StepTo(longNote.startPerfectTime + 0.4);
