@@ -191,10 +191,10 @@ public class BreathMiniGame : MonoBehaviour
     {
         yield return new WaitForSeconds(2f);
 
-        if (Singleton<MiniGameManager>.instance.miniGameResultUI != null)
+        if (MiniGameManager.instance.miniGameResultUI != null)
         {
-            Singleton<MiniGameManager>.instance.miniGameResultUI.gameObject.SetActive(true);
-            Singleton<MiniGameManager>.instance.miniGameResultUI.SetUp(MiniGameType.Breath, gradeHistory);
+            MiniGameManager.instance.miniGameResultUI.gameObject.SetActive(true);
+            MiniGameManager.instance.miniGameResultUI.SetUp(MiniGameType.Breath, gradeHistory);
         }
 
         if (miniGameUI != null)

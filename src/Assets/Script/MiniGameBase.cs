@@ -110,10 +110,10 @@ public abstract class MiniGameBase : MonoBehaviour
     {
         yield return new WaitForSeconds(resultDelay);
 
-        if (Singleton<MiniGameManager>.instance.miniGameResultUI != null)
+        if (MiniGameManager.instance.miniGameResultUI != null)
         {
-            Singleton<MiniGameManager>.instance.miniGameResultUI.gameObject.SetActive(true);
-            Singleton<MiniGameManager>.instance.miniGameResultUI.SetUp(miniGameType, gradeHistory);
+            MiniGameManager.instance.miniGameResultUI.gameObject.SetActive(true);
+            MiniGameManager.instance.miniGameResultUI.SetUp(miniGameType, gradeHistory);
         }
 
         if (miniGameUI != null)

@@ -19,14 +19,14 @@ public class PlayerController : MonoBehaviour
             if(Input.GetKeyDown(keyPair.Key))
             {
                 // 키 소리 재생
-                Singleton<SoundManager>.instance.SoundPlay(Singleton<SoundManager>.instance.notePush[(int)keyPair.Value]);               
-                Singleton<RhythmManager>.instance.TryHit(keyPair.Value);
+                SoundManager.instance.SoundPlay(SoundManager.instance.notePush[(int)keyPair.Value]);               
+                RhythmManager.instance.TryHit(keyPair.Value);
             }
 
             // 키보드를 땜
             if(Input.GetKeyUp(keyPair.Key))
             {
-                Singleton<RhythmManager>.instance.TryRelease(keyPair.Value);
+                RhythmManager.instance.TryRelease(keyPair.Value);
             }
         }        
     }

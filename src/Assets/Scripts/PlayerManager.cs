@@ -42,7 +42,7 @@ public class PlayerManager : Singleton<PlayerManager>, IGameSetUp
 
         if(this.characterData.Hp <= 0)
         {
-            Singleton<RhythmManager>.instance.isRhythmFinish = true;
+            RhythmManager.instance.isRhythmFinish = true;
         }
     }
 }

@@ -26,7 +26,7 @@ public class NoteManager : Singleton<NoteManager>, IGameSetUp
     public void SetUp()
     {
         // BPM, NoteSpeed 세팅
-        bpm = SongDB.instance.songDataList[Singleton<RhythmManager>.instance.nowSongIdx].bpmList[(int)Singleton<RhythmManager>.instance.nowSongDifficulty];
+        bpm = SongDB.instance.songDataList[RhythmManager.instance.nowSongIdx].bpmList[(int)RhythmManager.instance.nowSongDifficulty];
         beatWidth = RhythmDB.instance.bitWidth;
         firstCountDown = RhythmDB.instance.firstCountDown; // 최초 대기 시간 동기화
         noteFinishCnt = 0;
@@ -34,7 +34,7 @@ public class NoteManager : Singleton<NoteManager>, IGameSetUp
         noteSpeed = (this.bpm / 60) * this.beatWidth;
 
         // 초기 생성 지점에서 판정 지점까지 이동하는 시간(초) 계산
-        double distanceY = Mathf.Abs(Singleton<JudgeManager>.instance.judgePointList[(int)NoteKey.D].transform.position.y - spawnPointList[(int)NoteKey.D].transform.position.y);
+        double distanceY = Mathf.Abs(JudgeManager.instance.judgePointList[(int)NoteKey.D].transform.position.y - spawnPointList[(int)NoteKey.D].transform.position.y);
         timingValue = (double)distanceY / (double)noteSpeed;
 
         noteSpawner.SetUp();
@@ -43,18 +43,18 @@ public class NoteManager : Singleton<NoteManager>, IGameSetUp
 
     private IEnumerator SongNoteCoroutine(NoteKey noteKey)
     {
-        for(int i=0; i<Singleton<RhythmManager>.instance.nowSongDataList.Count; i++)
+        for(int i=0; i<RhythmManager.instance.nowSongDataList.Count; i++)
         {
-            bool hasNote = Singleton<RhythmManager>.instance.nowSongDataList[i].noteDataList.Any(n => n.noteKey == noteKey);
-            int noteIdx = Singleton<RhythmManager>.instance.nowSongDataList[i].noteDataList.FindIndex(n => n.noteKey == noteKey);
+            bool hasNote = RhythmManager.instance.nowSongDataList[i].noteDataList.Any(n => n.noteKey == noteKey);
+            int noteIdx = RhythmManager.instance.nowSongDataList[i].noteDataList.FindIndex(n => n.noteKey == noteKey);
             
             if(hasNote)
             {                        
-                NoteData noteData = Singleton<RhythmManager>.instance.nowSongDataList[i].noteDataList[noteIdx];
+                NoteData noteData = RhythmManager.instance.nowSongDataList[i].noteDataList[noteIdx];
 
                     yield return new WaitUntil(() => 
                         {
-                            return Singleton<RhythmManager>.instance.currentTime >= noteData.startTime;
+                            return RhythmManager.instance.currentTime >= noteData.startTime;
                         });
                     
                     Note note = noteSpawner.SpawnNote(noteData);
@@ -66,7 +66,7 @@ public class NoteManager : Singleton<NoteManager>, IGameSetUp
         if(noteFinishCnt == 4)
         {
             yield return new WaitUntil(() => activeNoteList.Count == 0);
-            Singleton<RhythmManager>.instance.isRhythmFinish = true;
+            RhythmManager.instance.isRhythmFinish = true;
         }
 
         yield return null;
@@ -74,9 +74,9 @@ public class NoteManager : Singleton<NoteManager>, IGameSetUp
     
     public void StartSongNote()
     {        
-        Singleton<RhythmManager>.instance.currentTime = 0;
+        RhythmManager.instance.currentTime = 0;
         
-        for(int i = 0; i<Singleton<RhythmManager>.instance.lintCnt; i++)
+        for(int i = 0; i<RhythmManager.instance.lintCnt; i++)
         {
             noteCoroutineList.Add(StartCoroutine(SongNoteCoroutine((NoteKey)i)));
         }
@@ -119,9 +119,9 @@ public class NoteManager : Singleton<NoteManager>, IGameSetUp
         note.isJudge = true;
         activeNoteList.Remove(note);
 
-        if(DontDestroySingleton<ObjectPoolManager>.instance != null)
+        if(ObjectPoolManager.instance != null)
         {
-            DontDestroySingleton<ObjectPoolManager>.instance.ReturnObject("RhythmNote", note.gameObject, Vector3.zero);
+            ObjectPoolManager.instance.ReturnObject("RhythmNote", note.gameObject, Vector3.zero);
         }
         else
         {

@@ -14,14 +14,14 @@ public class NoteSpawner : MonoBehaviour
 
     public void SetSpawnPoint(NoteKey noteKey)
     {
-        spawnPoint = Singleton<NoteManager>.instance.spawnPointList[(int)noteKey].transform.position;
+        spawnPoint = NoteManager.instance.spawnPointList[(int)noteKey].transform.position;
     }
 
     public Note SpawnNote(NoteData noteData)
     {
         SetSpawnPoint(noteData.noteKey);
 
-        GameObject noteObj = DontDestroySingleton<ObjectPoolManager>.instance.GetObject("RhythmNote", noteBox);
+        GameObject noteObj = ObjectPoolManager.instance.GetObject("RhythmNote", noteBox);
         if (noteObj == null)
         {
             Debug.LogError("NoteSpawner - Failed to get RhythmNote from pool.");

@@ -44,7 +44,7 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
         if (resultPanel != null)
             resultPanel.SetActive(false);
 
-        Singleton<NoteManager>.instance.SetUp();
+        NoteManager.instance.SetUp();
 
         if (backGroundSystem != null)
         {
@@ -52,7 +52,7 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
             backGroundSystem.StartBackGroundMove();
         }
 
-        Singleton<NoteManager>.instance.StartSongNote();
+        NoteManager.instance.StartSongNote();
         isPlaying = true;
     }
 
@@ -76,12 +76,12 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
         if (!isPlaying)
             return;
 
-        List<Note> noteList = Singleton<NoteManager>.instance.activeNoteList;
+        List<Note> noteList = NoteManager.instance.activeNoteList;
         for (int i = 0; i < noteList.Count; i++)
         {
             if (noteList[i].noteData.noteKey == key && !noteList[i].isHitStart)
             {
-                Singleton<JudgeManager>.instance.TryJudgeStart(currentTime, i);
+                JudgeManager.instance.TryJudgeStart(currentTime, i);
                 return;
             }
         }
@@ -93,12 +93,12 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
         if (!isPlaying)
             return;
 
-        List<Note> noteList = Singleton<NoteManager>.instance.activeNoteList;
+        List<Note> noteList = NoteManager.instance.activeNoteList;
         for (int i = 0; i < noteList.Count; i++)
         {
             if (noteList[i].noteData.noteKey == key && noteList[i].isHitStart)
             {
-                Singleton<JudgeManager>.instance.TryJudgeEnd(currentTime, i);
+                JudgeManager.instance.TryJudgeEnd(currentTime, i);
                 return;
             }
         }
@@ -107,12 +107,12 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
     private void FinishRhythm()
     {
         isPlaying = false;
-        Singleton<NoteManager>.instance.StopSongNote();
+        NoteManager.instance.StopSongNote();
 
         foreach (var slot in rewardSlotList)
             slot.gameObject.SetActive(false);
 
-        if (Singleton<PlayerManager>.instance.characterData.Hp > 0)
+        if (PlayerManager.instance.characterData.Hp > 0)
         {
             GiveReward();
         }
@@ -127,7 +127,7 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
         PlayerData playerData = GameManager.instance.playerData;
         int category = (int)stageCategoryType;
 
-        int score = Singleton<PlayerManager>.instance.characterData.Score;
+        int score = PlayerManager.instance.characterData.Score;
         foreach (var reward in RhythmDB_Sheet.RhythmRewardSetting.RhythmRewardSettingList)
         {
             if (score >= reward.scoreMin && score <= reward.scoreMax)
@@ -139,7 +139,7 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
             }
         }
 
-        int perfectCnt = Singleton<JudgeManager>.instance.judgeCntList[(int)JudgeType.Perfect];
+        int perfectCnt = JudgeManager.instance.judgeCntList[(int)JudgeType.Perfect];
         foreach (var grade in RhythmDB_Sheet.RhythmGradeSetting.RhythmGradeSettingList)
         {
             if (perfectCnt >= grade.perfectMin && perfectCnt <= grade.perfectMax)

@@ -11,9 +11,9 @@ public class PlayerUI : MonoBehaviour
     public void SetUp()
     {
         // 옵저버 패턴
-        Singleton<PlayerManager>.instance.characterData.OnHpChanged += SetHpGauge;
-        Singleton<PlayerManager>.instance.characterData.OnScoreChanged += SetScoreTxt;
-        Singleton<PlayerManager>.instance.characterData.OnComboChanged += SetComboTxt;
+        PlayerManager.instance.characterData.OnHpChanged += SetHpGauge;
+        PlayerManager.instance.characterData.OnScoreChanged += SetScoreTxt;
+        PlayerManager.instance.characterData.OnComboChanged += SetComboTxt;
     }
 
     public void SetScoreTxt(int value)

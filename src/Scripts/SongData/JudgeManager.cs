@@ -57,7 +57,7 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
         if (noteKey == NoteKey.None) return;
 
         // 현재 스테이지 카테고리에 맞는 이펙트 찾기
-        StageCategoryType currentCategory = Singleton<RhythmManager>.instance.stageCategoryType;
+        StageCategoryType currentCategory = RhythmManager.instance.stageCategoryType;
         StageHitEffectData targetData = null;
         
         if (stageHitEffectList != null)
@@ -95,28 +95,28 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
         if(judge != JudgeType.UnTargetable)
         {
             #region 판정 처리
-            NoteKey noteKey = Singleton<NoteManager>.instance.activeNoteList[noteIdx].noteData.noteKey;
+            NoteKey noteKey = NoteManager.instance.activeNoteList[noteIdx].noteData.noteKey;
 
             switch (noteType)
             {
                 case NoteType.Normal:
-                    Singleton<NoteManager>.instance.activeNoteList[noteIdx].isJudge = true; // 판정 완료
-                    Singleton<NoteManager>.instance.DeleteNote(noteIdx); // 판정 후 노트 리스트에서 삭제
+                    NoteManager.instance.activeNoteList[noteIdx].isJudge = true; // 판정 완료
+                    NoteManager.instance.DeleteNote(noteIdx); // 판정 후 노트 리스트에서 삭제
                     break;
                 
                 case NoteType.Long:
                     // 롱노트는 누르기 판정이 나면 바로 부수지 않고 '누르고 있는 상태'로 전환
-                    Singleton<NoteManager>.instance.activeNoteList[noteIdx].isHitStart = true;
-                    Singleton<NoteManager>.instance.activeNoteList[noteIdx].lastTickTime = Singleton<RhythmManager>.instance.currentTime;
+                    NoteManager.instance.activeNoteList[noteIdx].isHitStart = true;
+                    NoteManager.instance.activeNoteList[noteIdx].lastTickTime = RhythmManager.instance.currentTime;
                     break;
             }
 
             // 데미지 수치 등은 판정 시점(시작)에만 적용
-            Singleton<PlayerManager>.instance.SetScore(RhythmDB.instance.judgeDataList[(int)judge].score);
-            Singleton<PlayerManager>.instance.SetHp(RhythmDB.instance.judgeDataList[(int)judge].hpChange);
+            PlayerManager.instance.SetScore(RhythmDB.instance.judgeDataList[(int)judge].score);
+            PlayerManager.instance.SetHp(RhythmDB.instance.judgeDataList[(int)judge].hpChange);
 
             // 판정 소리 및 타격 이펙트 재생
-            Singleton<SoundManager>.instance.SoundPlay(Singleton<SoundManager>.instance.noteJudge[(int)judge]);
+            SoundManager.instance.SoundPlay(SoundManager.instance.noteJudge[(int)judge]);
             judgeCntList[(int)judge]++;
             SpawnHitEffect(judge, noteKey);
             #endregion
@@ -125,18 +125,18 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
         #region 콤보 관련
         if(judge <= JudgeType.Good)
         {
-            Singleton<PlayerManager>.instance.characterData.AddCombo(1);
+            PlayerManager.instance.characterData.AddCombo(1);
         }
         else
         {
-            Singleton<PlayerManager>.instance.characterData.Combo = 0;
+            PlayerManager.instance.characterData.Combo = 0;
         }
         #endregion
 
         SpawnJudgeText(judge);
 
         Debug.Log($"노트 = {noteType}, 판정 = {judge}");
-        Debug.Log(Singleton<RhythmManager>.instance.currentTime);
+        Debug.Log(RhythmManager.instance.currentTime);
     }
 
     public void ProcessJudgeEnd(JudgeType judge, int noteIdx)
@@ -144,14 +144,14 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
         if(judge != JudgeType.UnTargetable)
         {
             #region 판정 처리
-            NoteKey noteKey = Singleton<NoteManager>.instance.activeNoteList[noteIdx].noteData.noteKey;
+            NoteKey noteKey = NoteManager.instance.activeNoteList[noteIdx].noteData.noteKey;
 
-            Singleton<NoteManager>.instance.activeNoteList[noteIdx].isJudge = true; // 판정 완료
-            Singleton<NoteManager>.instance.DeleteNote(noteIdx); // 판정 후 노트 리스트에서 삭제
+            NoteManager.instance.activeNoteList[noteIdx].isJudge = true; // 판정 완료
+            NoteManager.instance.DeleteNote(noteIdx); // 판정 후 노트 리스트에서 삭제
             
             // LongNote 뗐을 시 데미지 적용
-            Singleton<PlayerManager>.instance.SetScore(RhythmDB.instance.judgeDataList[(int)judge].score);
-            Singleton<PlayerManager>.instance.SetHp(RhythmDB.instance.judgeDataList[(int)judge].hpChange);
+            PlayerManager.instance.SetScore(RhythmDB.instance.judgeDataList[(int)judge].score);
+            PlayerManager.instance.SetHp(RhythmDB.instance.judgeDataList[(int)judge].hpChange);
 
             judgeCntList[(int)judge]++;
             SpawnHitEffect(judge, noteKey);
@@ -161,12 +161,12 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
         #region 콤보 관련
         if(judge <= JudgeType.Good)
         {
-            Singleton<PlayerManager>.instance.characterData.AddCombo(1);
+            PlayerManager.instance.characterData.AddCombo(1);
         }
         else
         {
-            Singleton<PlayerManager>.instance.characterData.Combo = 0;
-            Singleton<PlayerManager>.instance.playerUI.SetComboTxt(Singleton<PlayerManager>.instance.characterData.Combo);
+            PlayerManager.instance.characterData.Combo = 0;
+            PlayerManager.instance.playerUI.SetComboTxt(PlayerManager.instance.characterData.Combo);
         }
         #endregion
 
@@ -181,16 +181,16 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
         JudgeType tickJudge = JudgeType.Perfect;
 
         // 데미지 반영 (Perfect 수치만큼 회복 혹은 소모)
-        Singleton<PlayerManager>.instance.SetScore(RhythmDB.instance.judgeDataList[(int)tickJudge].score);
-        Singleton<PlayerManager>.instance.SetHp(RhythmDB.instance.judgeDataList[(int)tickJudge].hpChange);
+        PlayerManager.instance.SetScore(RhythmDB.instance.judgeDataList[(int)tickJudge].score);
+        PlayerManager.instance.SetHp(RhythmDB.instance.judgeDataList[(int)tickJudge].hpChange);
 
         // 연출 및 카운트
-        Singleton<SoundManager>.instance.SoundPlay(Singleton<SoundManager>.instance.noteJudge[(int)tickJudge]);
+        SoundManager.instance.SoundPlay(SoundManager.instance.noteJudge[(int)tickJudge]);
         judgeCntList[(int)tickJudge]++;
         SpawnHitEffect(tickJudge, noteKey);
         
         // 콤보 증가 및 텍스트 표시
-        Singleton<PlayerManager>.instance.characterData.AddCombo(1);
+        PlayerManager.instance.characterData.AddCombo(1);
         SpawnJudgeText(tickJudge);
     }
 
@@ -226,7 +226,7 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
     // 노트가 키를 눌렀을 때(Start) - Normal, Long 노트 모두 이 함수 거침
     public void TryJudgeStart(double hitTime, int noteIdx)
     {
-        Note note = Singleton<NoteManager>.instance.activeNoteList[noteIdx];
+        Note note = NoteManager.instance.activeNoteList[noteIdx];
         NoteType noteType = note.noteData.noteType;
         
         // 시작 판정은 startPerfectTime을 기준
@@ -241,7 +241,7 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
     // 롱노트를 놓았을 때(Release)
     public void TryJudgeEnd(double hitTime, int noteIdx)
     {
-        Note note = Singleton<NoteManager>.instance.activeNoteList[noteIdx];
+        Note note = NoteManager.instance.activeNoteList[noteIdx];
 
         // 시작 판정에 성공하고 누르고 있는 상태일 때만 동작
         if (!note.isHitStart) return;

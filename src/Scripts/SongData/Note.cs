@@ -28,10 +28,10 @@ public class Note : MonoBehaviour
         {
             if(isJudge) { yield break; }
 
-            transform.position += Vector3.down * Singleton<NoteManager>.instance.noteSpeed * Time.deltaTime;
+            transform.position += Vector3.down * NoteManager.instance.noteSpeed * Time.deltaTime;
 
             if(!isPassedPerfect && 
-                transform.position.y <= Singleton<JudgeManager>.instance.judgePointList[(int)NoteKey.D].transform.position.y)
+                transform.position.y <= JudgeManager.instance.judgePointList[(int)NoteKey.D].transform.position.y)
             {
                 isPassedPerfect = true;
             }
@@ -40,27 +40,27 @@ public class Note : MonoBehaviour
             if (noteData.noteType == NoteType.Long && isHitStart)
             {
                 // 현재 시간이 마지막 틱 시간 + 1초를 넘었는가?
-                if (Singleton<RhythmManager>.instance.currentTime >= lastTickTime + 1.0)
+                if (RhythmManager.instance.currentTime >= lastTickTime + 1.0)
                 {
                     lastTickTime += 1.0; // 틱 업데이트
-                    Singleton<JudgeManager>.instance.ProcessLongNoteTick(noteData.noteKey); // 연타 판정 실행
+                    JudgeManager.instance.ProcessLongNoteTick(noteData.noteKey); // 연타 판정 실행
                 }
             }
 
             // 노트 미스 판정
-            if(Singleton<RhythmManager>.instance.currentTime >= arriveTime + 0.2)
+            if(RhythmManager.instance.currentTime >= arriveTime + 0.2)
             {
-                Singleton<PlayerManager>.instance.SetHp(RhythmDB.instance.judgeDataList[(int)JudgeType.Miss].hpChange);
+                PlayerManager.instance.SetHp(RhythmDB.instance.judgeDataList[(int)JudgeType.Miss].hpChange);
                 
                 // 콤보 초기화
-                Singleton<PlayerManager>.instance.characterData.Combo = 0;
-                Singleton<PlayerManager>.instance.playerUI.SetComboTxt(Singleton<PlayerManager>.instance.characterData.Combo);
+                PlayerManager.instance.characterData.Combo = 0;
+                PlayerManager.instance.playerUI.SetComboTxt(PlayerManager.instance.characterData.Combo);
 
                 // 판정 텍스트 생성 (Miss 텍스트)
-                Singleton<JudgeManager>.instance.SpawnJudgeText(JudgeType.Miss);
+                JudgeManager.instance.SpawnJudgeText(JudgeType.Miss);
 
                 // 노트 삭제 (놓침)
-                Singleton<NoteManager>.instance.DeleteNote(this);
+                NoteManager.instance.DeleteNote(this);
             }
 
             yield return null;
@@ -96,7 +96,7 @@ public class Note : MonoBehaviour
         // 롱노트일 경우 지속시간(len * noteSpeed)만큼 세로(Y축) 늘리기
         if (noteType == NoteType.Long)
         {
-            float extraHeight = len * Singleton<NoteManager>.instance.noteSpeed;
+            float extraHeight = len * NoteManager.instance.noteSpeed;
             srNoteSprite.size = new Vector2(initialSpriteSize.x, extraHeight + spriteHeight);
 
             Transform spriteTransform = srNoteSprite.transform;

@@ -32,8 +32,8 @@ public class HatchProgressUI : MonoBehaviour
     public void StartHatching()
     {
         gameObject.SetActive(true);
-        if (Singleton<NurtureManager>.instance != null)
-            Singleton<NurtureManager>.instance.SetNurtureMainObjectsVisible(false);
+        if (NurtureManager.instance != null)
+            NurtureManager.instance.SetNurtureMainObjectsVisible(false);
 
         ResolveReferences();
         SetEggImage();
@@ -112,11 +112,11 @@ public class HatchProgressUI : MonoBehaviour
     {
         ClearSilhouette();
 
-        if (resultData == null || string.IsNullOrEmpty(resultData.key) || DontDestroySingleton<ObjectPoolManager>.instance == null)
+        if (resultData == null || string.IsNullOrEmpty(resultData.key) || ObjectPoolManager.instance == null)
             return;
 
         Transform silhouetteParent = ResolveSilhouetteRoot();
-        currentSilhouetteObject = DontDestroySingleton<ObjectPoolManager>.instance.GetObject(resultData.key, silhouetteParent);
+        currentSilhouetteObject = ObjectPoolManager.instance.GetObject(resultData.key, silhouetteParent);
         if (currentSilhouetteObject == null)
             return;
 
@@ -151,8 +151,8 @@ public class HatchProgressUI : MonoBehaviour
         for (int i = 0; i < spriteRenderers.Length; i++)
             spriteRenderers[i].color = Color.white;
 
-        if (DontDestroySingleton<ObjectPoolManager>.instance != null && !string.IsNullOrEmpty(currentSilhouetteKey))
-            DontDestroySingleton<ObjectPoolManager>.instance.ReturnObject(currentSilhouetteKey, currentSilhouetteObject, default(Vector3));
+        if (ObjectPoolManager.instance != null && !string.IsNullOrEmpty(currentSilhouetteKey))
+            ObjectPoolManager.instance.ReturnObject(currentSilhouetteKey, currentSilhouetteObject, default(Vector3));
         else
             Destroy(currentSilhouetteObject);
 
@@ -206,14 +206,14 @@ public class HatchProgressUI : MonoBehaviour
 
     void SetEggImage()
     {
-        if (eggImg == null || DontDestroySingleton<GameManager>.instance == null || Singleton<NurtureDB>.instance == null)
+        if (eggImg == null || GameManager.instance == null || NurtureDB.instance == null)
             return;
 
-        int nurtureType = (int)DontDestroySingleton<GameManager>.instance.playerData.nurtureType;
-        if (nurtureType >= 0 && Singleton<NurtureDB>.instance.miniGamePopUpEggSprites != null && nurtureType < Singleton<NurtureDB>.instance.miniGamePopUpEggSprites.Length)
+        int nurtureType = (int)GameManager.instance.playerData.nurtureType;
+        if (nurtureType >= 0 && NurtureDB.instance.miniGamePopUpEggSprites != null && nurtureType < NurtureDB.instance.miniGamePopUpEggSprites.Length)
         {
             eggImg.enabled = true;
-            eggImg.sprite = Singleton<NurtureDB>.instance.miniGamePopUpEggSprites[nurtureType];
+            eggImg.sprite = NurtureDB.instance.miniGamePopUpEggSprites[nurtureType];
         }
     }
 

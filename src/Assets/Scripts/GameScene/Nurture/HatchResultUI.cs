@@ -24,18 +24,18 @@ public class HatchResultUI : MonoBehaviour
     public void ShowResult(CreatureData resultData)
     {
         gameObject.SetActive(true);
-        if (Singleton<NurtureManager>.instance != null)
-            Singleton<NurtureManager>.instance.SetNurtureMainObjectsVisible(false);
+        if (NurtureManager.instance != null)
+            NurtureManager.instance.SetNurtureMainObjectsVisible(false);
         ResolveCreatureRoot();
         UpdateUI(resultData);
     }
 
     void UpdateUI(CreatureData resultData)
     {
-        if (DontDestroySingleton<GameManager>.instance == null)
+        if (GameManager.instance == null)
             return;
 
-        PlayerData pData = DontDestroySingleton<GameManager>.instance.playerData;
+        PlayerData pData = GameManager.instance.playerData;
 
         // 1. 스탯 UI 업데이트
         for (int i = 0; i < 5; i++)
@@ -93,17 +93,17 @@ public class HatchResultUI : MonoBehaviour
         gameObject.SetActive(false);
 
         // GameManager의 로비 진입 로직(EnterLobby) 호출
-        if (DontDestroySingleton<GameManager>.instance != null)
+        if (GameManager.instance != null)
         {
             // 육성 상태 완전 초기화
-            DontDestroySingleton<GameManager>.instance.playerData.isRaisingEgg = false;
+            GameManager.instance.playerData.isRaisingEgg = false;
             for (int i = 0; i < 5; i++)
-                DontDestroySingleton<GameManager>.instance.playerData.eggStats[i] = 0;
-            DontDestroySingleton<GameManager>.instance.playerData.playedMiniGameCount = 0;
-            if (Singleton<NurtureManager>.instance != null && Singleton<NurtureManager>.instance.nurtureMainUI != null)
-                Singleton<NurtureManager>.instance.nurtureMainUI.UpdateAllUI();
+                GameManager.instance.playerData.eggStats[i] = 0;
+            GameManager.instance.playerData.playedMiniGameCount = 0;
+            if (NurtureManager.instance != null && NurtureManager.instance.nurtureMainUI != null)
+                NurtureManager.instance.nurtureMainUI.UpdateAllUI();
 
-            DontDestroySingleton<GameManager>.instance.EnterLobby();
+            GameManager.instance.EnterLobby();
         }    
     }
 
@@ -126,10 +126,10 @@ public class HatchResultUI : MonoBehaviour
 
         Transform summonParent = CreatureParent != null ? CreatureParent.transform : creatureBox;
 
-        if (summonParent == null || resultData == null || string.IsNullOrEmpty(resultData.key) || DontDestroySingleton<ObjectPoolManager>.instance == null)
+        if (summonParent == null || resultData == null || string.IsNullOrEmpty(resultData.key) || ObjectPoolManager.instance == null)
             return;
 
-        currentCreatureObject = DontDestroySingleton<ObjectPoolManager>.instance.GetObject(resultData.key, summonParent);
+        currentCreatureObject = ObjectPoolManager.instance.GetObject(resultData.key, summonParent);
         if (currentCreatureObject == null)
         {
             Debug.LogWarning($"HatchResultUI - No pooled creature for key: {resultData.key}");
@@ -151,8 +151,8 @@ public class HatchResultUI : MonoBehaviour
             return;
         }
 
-        if (DontDestroySingleton<ObjectPoolManager>.instance != null && !string.IsNullOrEmpty(currentCreatureKey))
-            DontDestroySingleton<ObjectPoolManager>.instance.ReturnObject(currentCreatureKey, currentCreatureObject, default(Vector3));
+        if (ObjectPoolManager.instance != null && !string.IsNullOrEmpty(currentCreatureKey))
+            ObjectPoolManager.instance.ReturnObject(currentCreatureKey, currentCreatureObject, default(Vector3));
         else
             Destroy(currentCreatureObject);
 

@@ -17,20 +17,20 @@ public class HatchSystem : MonoBehaviour
         int finalCreatureIdx = -1;
 
         // 현재 플레이어의 성장 타입을 가져옴
-        NurtureType pType = DontDestroySingleton<GameManager>.instance.playerData.nurtureType;
+        NurtureType pType = GameManager.instance.playerData.nurtureType;
 
         // 2. 각 진화 단계별 정확한 고유 인덱스 찾기
         switch (result)
         {
             case HatchRank.Egg:
-                DontDestroySingleton<GameManager>.instance.playerData.eggCounts[(int)pType]++;
+                GameManager.instance.playerData.eggCounts[(int)pType]++;
                 finalCreatureIdx = FindCreatureIdxByRank(pType, HatchRank.Egg);
                 break;
 
             case HatchRank.Normal:
                 // 스탯 비율에 따라 어떤 계열의 일반 진화체가 나올지 결정 (Life, Passion 등)
                 NurtureStatType normalStatType = GetNormalCreatureType();
-                DontDestroySingleton<GameManager>.instance.playerData.eggCounts[(int)normalStatType]++;
+                GameManager.instance.playerData.eggCounts[(int)normalStatType]++;
                 finalCreatureIdx = GetNormalIdx(pType, normalStatType);
                 break;
 
@@ -46,7 +46,7 @@ public class HatchSystem : MonoBehaviour
                     // 조건 실패 시 보정: 일반 진화체로 하향되어 결과 반환
                     Debug.Log("특별 조건 미달성: 일반 진화체로 하향됩니다.");
                     NurtureStatType fallbackStatType = GetNormalCreatureType();
-                    DontDestroySingleton<GameManager>.instance.playerData.eggCounts[(int)fallbackStatType]++;
+                    GameManager.instance.playerData.eggCounts[(int)fallbackStatType]++;
                     finalCreatureIdx = GetNormalIdx(pType, fallbackStatType);
                 }
                 break;
@@ -69,16 +69,16 @@ public class HatchSystem : MonoBehaviour
                     // 둘 다 조건 미달이면 최종 일반 진화체로 하향
                     Debug.Log("신화, 특별 조건 미달성: 일반 진화체로 하향됩니다.");
                     NurtureStatType fallbackStatType = GetNormalCreatureType();
-                    DontDestroySingleton<GameManager>.instance.playerData.eggCounts[(int)fallbackStatType]++;
+                    GameManager.instance.playerData.eggCounts[(int)fallbackStatType]++;
                     finalCreatureIdx = GetNormalIdx(pType, fallbackStatType);
                 }
                 break;
         }
 
         // 3. CreatureDB에서 최종 인덱스와 일치하는 데이터 반환
-        if (finalCreatureIdx != -1 && Singleton<CreatureDB>.instance != null)
+        if (finalCreatureIdx != -1 && CreatureDB.instance != null)
         {
-            foreach (CreatureData data in Singleton<CreatureDB>.instance.creatureDataList)
+            foreach (CreatureData data in CreatureDB.instance.creatureDataList)
             {
                 if (data.index == finalCreatureIdx)
                 {
@@ -89,9 +89,9 @@ public class HatchSystem : MonoBehaviour
         }
 
         // 혹시 모를 인덱스 유실 시 주종 및 등급으로 최끝단 폴백 검색
-        if (Singleton<CreatureDB>.instance != null)
+        if (CreatureDB.instance != null)
         {
-            foreach (CreatureData data in Singleton<CreatureDB>.instance.creatureDataList)
+            foreach (CreatureData data in CreatureDB.instance.creatureDataList)
             {
                 if (data.nurtureType == pType && data.hatchRank == result)
                 {
@@ -108,9 +108,9 @@ public class HatchSystem : MonoBehaviour
     // 인덱스를 DB에서 조회하는 헬퍼 메서드들
     private int GetNormalIdx(NurtureType nType, NurtureStatType sType)
     {
-        if (Singleton<HatchDB>.instance != null && Singleton<HatchDB>.instance.normalHatchDataList != null)
+        if (HatchDB.instance != null && HatchDB.instance.normalHatchDataList != null)
         {
-            foreach (NormalHatchData nd in Singleton<HatchDB>.instance.normalHatchDataList)
+            foreach (NormalHatchData nd in HatchDB.instance.normalHatchDataList)
             {
                 if (nd.nurtureType == nType && nd.nurtureStatType == sType)
                     return nd.creatureIdx;
@@ -121,9 +121,9 @@ public class HatchSystem : MonoBehaviour
 
     private int GetSpecialMythIdx(NurtureType nType, bool isSpecial)
     {
-        if (Singleton<HatchDB>.instance != null && Singleton<HatchDB>.instance.specialHatchDataList != null)
+        if (HatchDB.instance != null && HatchDB.instance.specialHatchDataList != null)
         {
-            foreach (SpecialHatchData sd in Singleton<HatchDB>.instance.specialHatchDataList)
+            foreach (SpecialHatchData sd in HatchDB.instance.specialHatchDataList)
             {
                 if (sd.nurtureType == nType)
                     return isSpecial ? sd.specialIdx : sd.mythIdx;
@@ -134,9 +134,9 @@ public class HatchSystem : MonoBehaviour
 
     private int FindCreatureIdxByRank(NurtureType nType, HatchRank rank)
     {
-        if (Singleton<CreatureDB>.instance != null)
+        if (CreatureDB.instance != null)
         {
-            foreach (CreatureData cd in Singleton<CreatureDB>.instance.creatureDataList)
+            foreach (CreatureData cd in CreatureDB.instance.creatureDataList)
             {
                 if (cd.nurtureType == nType && cd.hatchRank == rank)
                     return cd.index;
@@ -148,10 +148,10 @@ public class HatchSystem : MonoBehaviour
     {
         if (CheckSpecialCondition())
         {
-            int pStat = DontDestroySingleton<GameManager>.instance.playerData.eggStats[(int)DontDestroySingleton<GameManager>.instance.playerData.nurtureType];
-            foreach (SpecialHatchData sdata in Singleton<HatchDB>.instance.specialHatchDataList)
+            int pStat = GameManager.instance.playerData.eggStats[(int)GameManager.instance.playerData.nurtureType];
+            foreach (SpecialHatchData sdata in HatchDB.instance.specialHatchDataList)
             {
-                if (sdata.nurtureType == DontDestroySingleton<GameManager>.instance.playerData.nurtureType)
+                if (sdata.nurtureType == GameManager.instance.playerData.nurtureType)
                 {
                     if (pStat >= sdata.minStat)
                         return true;
@@ -163,11 +163,11 @@ public class HatchSystem : MonoBehaviour
     }
     public bool CheckSpecialCondition()
     {
-        int pStat = DontDestroySingleton<GameManager>.instance.playerData.eggStats[(int)DontDestroySingleton<GameManager>.instance.playerData.nurtureType];
+        int pStat = GameManager.instance.playerData.eggStats[(int)GameManager.instance.playerData.nurtureType];
 
         for (int i = 0; i < 5; i++)
         {
-            if (i != (int)DontDestroySingleton<GameManager>.instance.playerData.nurtureType && DontDestroySingleton<GameManager>.instance.playerData.eggStats[i] >= pStat)
+            if (i != (int)GameManager.instance.playerData.nurtureType && GameManager.instance.playerData.eggStats[i] >= pStat)
                 return false;
         }
         return true;
@@ -181,7 +181,7 @@ public class HatchSystem : MonoBehaviour
 
         for (int i = 0; i < 5; i++)
         {
-            result += DontDestroySingleton<GameManager>.instance.playerData.eggStats[i];
+            result += GameManager.instance.playerData.eggStats[i];
         }
 
         return result;
@@ -189,7 +189,7 @@ public class HatchSystem : MonoBehaviour
 
     public HatchRank GetHatchRank()
     {
-        if (Singleton<HatchDB>.instance == null || Singleton<HatchDB>.instance.hatchProbDataList.Count == 0)
+        if (HatchDB.instance == null || HatchDB.instance.hatchProbDataList.Count == 0)
         {
             Debug.LogError("HatchDB is not assigned or prob data is empty!");
             return HatchRank.Normal; // 기본값 보전
@@ -198,9 +198,9 @@ public class HatchSystem : MonoBehaviour
         HatchProbData probData = null;
 
         // 1. 플레이어의 Total 스탯 합계에 맞는 확률 구간 찾기
-        foreach (HatchProbData data in Singleton<HatchDB>.instance.hatchProbDataList)
+        foreach (HatchProbData data in HatchDB.instance.hatchProbDataList)
         {
-            if (DontDestroySingleton<GameManager>.instance.playerData.TotalEggStats >= data.min && DontDestroySingleton<GameManager>.instance.playerData.TotalEggStats < data.max)
+            if (GameManager.instance.playerData.TotalEggStats >= data.min && GameManager.instance.playerData.TotalEggStats < data.max)
             {
                 probData = data;
                 break;
@@ -210,7 +210,7 @@ public class HatchSystem : MonoBehaviour
         // 맞는 구간이 없으면 0구간(기본값) 적용
         if (probData == null)
         {
-            probData = Singleton<HatchDB>.instance.hatchProbDataList[0];
+            probData = HatchDB.instance.hatchProbDataList[0];
         }
 
         // 2. 0~99 사이의 무작위 숫자 추출 (확률 연산)
@@ -241,18 +241,18 @@ public class HatchSystem : MonoBehaviour
     public NurtureStatType GetNormalCreatureType()
     {
         // No stats gained means TotalEggStats is 0, so stat selection stays uniform random
-        if (DontDestroySingleton<GameManager>.instance.playerData.TotalEggStats == 0)
+        if (GameManager.instance.playerData.TotalEggStats == 0)
         {
             return (NurtureStatType)Random.Range(0, 5);
         }
 
-        int roll = Random.Range(0, DontDestroySingleton<GameManager>.instance.playerData.TotalEggStats);
+        int roll = Random.Range(0, GameManager.instance.playerData.TotalEggStats);
 
         int accumulated = 0;
 
         for (int i = 0; i < 5; i++)
         {
-            int stat = DontDestroySingleton<GameManager>.instance.playerData.eggStats[i];
+            int stat = GameManager.instance.playerData.eggStats[i];
 
             if (stat == 0)
                 continue;

@@ -41,25 +41,25 @@ public class MiniGamePopupUI : MonoBehaviour
         if (titleTxt != null)
             titleTxt.text = GetMiniGameTitle(miniGameType);
 
-        playCostIcon.sprite = Singleton<NurtureDB>.instance.miniGamePopUpTokenSprites[(int)miniGameType];
-        skipCostIcon.sprite = Singleton<NurtureDB>.instance.miniGamePopUpTokenSprites[(int)miniGameType];
+        playCostIcon.sprite = NurtureDB.instance.miniGamePopUpTokenSprites[(int)miniGameType];
+        skipCostIcon.sprite = NurtureDB.instance.miniGamePopUpTokenSprites[(int)miniGameType];
 
-        string rewardType = GetRewardTypeText(Singleton<NurtureDB>.instance.nurtureDataList[(int)miniGameType].rewardType);
+        string rewardType = GetRewardTypeText(NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardType);
         playRewardInfoText.text = rewardType;
         skipRewardInfoText.text = rewardType;
 
-        playRewardValueText.text = SetRewardValueTxt(Singleton<NurtureDB>.instance.nurtureDataList[(int)miniGameType].rewardCnt[0], Singleton<NurtureDB>.instance.nurtureDataList[(int)miniGameType].rewardCnt[4]);
-        skipRewardValueText.text = SetRewardValueTxt(Singleton<NurtureDB>.instance.nurtureDataList[(int)miniGameType].rewardCnt[0], Singleton<NurtureDB>.instance.nurtureDataList[(int)miniGameType].rewardCnt[2]);
+        playRewardValueText.text = SetRewardValueTxt(NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[0], NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[4]);
+        skipRewardValueText.text = SetRewardValueTxt(NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[0], NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[2]);
 
-        startGameCostText.text = Singleton<NurtureDB>.instance.nurtureDataList[(int)miniGameType].playCost.ToString();
-        skipGameCostText.text = Singleton<NurtureDB>.instance.nurtureDataList[(int)miniGameType].autoCost.ToString();
+        startGameCostText.text = NurtureDB.instance.nurtureDataList[(int)miniGameType].playCost.ToString();
+        skipGameCostText.text = NurtureDB.instance.nurtureDataList[(int)miniGameType].autoCost.ToString();
 
-        if (DontDestroySingleton<GameManager>.instance != null && eggImg != null)
+        if (GameManager.instance != null && eggImg != null)
         {
-            int nurtureType = (int)DontDestroySingleton<GameManager>.instance.nurtureType;
-            if (nurtureType >= 0 && nurtureType < Singleton<NurtureDB>.instance.miniGamePopUpEggSprites.Length)
+            int nurtureType = (int)GameManager.instance.nurtureType;
+            if (nurtureType >= 0 && nurtureType < NurtureDB.instance.miniGamePopUpEggSprites.Length)
             {
-                eggImg.sprite = Singleton<NurtureDB>.instance.miniGamePopUpEggSprites[nurtureType];
+                eggImg.sprite = NurtureDB.instance.miniGamePopUpEggSprites[nurtureType];
             }
         }
     }
@@ -131,14 +131,14 @@ public class MiniGamePopupUI : MonoBehaviour
         }
 
         // MiniGameManager 싱글톤 확인
-        if (Singleton<MiniGameManager>.instance == null)
+        if (MiniGameManager.instance == null)
         {
             Debug.LogError("MiniGameManager is missing.");
             return;
         }
 
         // 인자로 아까 선택해두었던 currentSelectedActionIndex 변수를 넘겨주어 정확한 미니게임 실행
-        Singleton<MiniGameManager>.instance.TryOpenMiniGame(currentSelectedActionIndex);
+        MiniGameManager.instance.TryOpenMiniGame(currentSelectedActionIndex);
     }
 
     private void BindButtons()

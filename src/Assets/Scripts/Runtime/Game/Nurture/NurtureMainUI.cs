@@ -36,7 +36,7 @@ public class NurtureMainUI : MonoBehaviour
     private void InstantiateEgg()
     {
         // GameManager가 없거나 육아 중인 알이 없으면 실행 안 함
-        if (DontDestroySingleton<GameManager>.instance == null || !DontDestroySingleton<GameManager>.instance.playerData.isRaisingEgg)
+        if (GameManager.instance == null || !GameManager.instance.playerData.isRaisingEgg)
             return;
 
         // 기존에 깔려있던 이전 알 모델이 있다면 파괴
@@ -46,10 +46,10 @@ public class NurtureMainUI : MonoBehaviour
         }
 
         // 선택한 메인 재료(NurtureType)를 인덱스로 변환하여 프리팹 가져오기
-        int nurtureTypeIndex = (int)DontDestroySingleton<GameManager>.instance.playerData.nurtureType;
-        if (Singleton<NurtureDB>.instance != null && Singleton<NurtureDB>.instance.eggPrefabs != null && Singleton<NurtureDB>.instance.eggPrefabs.Length > nurtureTypeIndex)
+        int nurtureTypeIndex = (int)GameManager.instance.playerData.nurtureType;
+        if (NurtureDB.instance != null && NurtureDB.instance.eggPrefabs != null && NurtureDB.instance.eggPrefabs.Length > nurtureTypeIndex)
         {
-            GameObject eggPrefab = Singleton<NurtureDB>.instance.eggPrefabs[nurtureTypeIndex];
+            GameObject eggPrefab = NurtureDB.instance.eggPrefabs[nurtureTypeIndex];
             if (eggPrefab != null && nurtureEggParent != null)
             {
                 // 타겟 반짝반짝 알(nurtureEggParent)의 자식으로 생성
@@ -64,9 +64,9 @@ public class NurtureMainUI : MonoBehaviour
 
     public void UpdateAllUI()
     {
-        if (DontDestroySingleton<GameManager>.instance == null) return;
+        if (GameManager.instance == null) return;
 
-        PlayerData data = DontDestroySingleton<GameManager>.instance.playerData;
+        PlayerData data = GameManager.instance.playerData;
 
         nurtureMainPanel.SetActive(data.isRaisingEgg);
 
@@ -93,7 +93,7 @@ public class NurtureMainUI : MonoBehaviour
     public void OnHatchClicked()
     {
         Debug.Log("1");
-        if (hatchConfirmUI != null && Singleton<NurtureManager>.instance.CanHatch())
+        if (hatchConfirmUI != null && NurtureManager.instance.CanHatch())
         {
             Debug.Log("2");
             hatchConfirmUI.OpenPopup();
@@ -102,7 +102,7 @@ public class NurtureMainUI : MonoBehaviour
 
     public void OnReturnLobbyClicked()
     {
-        if (DontDestroySingleton<GameManager>.instance != null)
-            DontDestroySingleton<GameManager>.instance.EnterLobby();
+        if (GameManager.instance != null)
+            GameManager.instance.EnterLobby();
     }
 }

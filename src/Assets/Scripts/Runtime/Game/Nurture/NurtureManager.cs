@@ -48,17 +48,17 @@ public class NurtureManager : Singleton<NurtureManager>, IGameSetUp
 
     public void AddEggStat(NurtureStatType type, int amount)
     {
-        if (DontDestroySingleton<GameManager>.instance != null)
+        if (GameManager.instance != null)
         {
-            DontDestroySingleton<GameManager>.instance.AddEggStat(type, amount);
+            GameManager.instance.AddEggStat(type, amount);
         }
     }
 
     public bool CanHatch()
     {
-        if (DontDestroySingleton<GameManager>.instance == null) return false;
+        if (GameManager.instance == null) return false;
 
-        PlayerData data = DontDestroySingleton<GameManager>.instance.playerData;
+        PlayerData data = GameManager.instance.playerData;
 
         // 종합 점수(능력치 5개 합계)가 1 이상이고, 플레이한 판수도 1번 이상이어야 함
         return data.isRaisingEgg && data.TotalEggStats >= 1 && data.playedMiniGameCount >= 1;
