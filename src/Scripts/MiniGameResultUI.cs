@@ -49,7 +49,7 @@ public class MiniGameResultUI : MonoBehaviour
         Dictionary<MiniGameGrade, int> gradeCounts = CountGrades(grades);
         float achievementPercent = CalculateAchievementPercent(grades, minigameDb);
         MinigameRankRewardData rankData = minigameDb.GetRankData(achievementPercent);
-        MiniGameRank rank = rankData != null ? rankData.rank : default(MiniGameRank);
+        MiniGameRank rank = rankData != null ? rankData.rank : MiniGameRank.D;
 
         if (rankTxt != null)
             rankTxt.text = rank.ToString();

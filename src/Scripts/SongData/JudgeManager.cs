@@ -261,7 +261,7 @@ public class JudgeManager : Singleton<JudgeManager>, IGameSetUp
         {
             // 생성 위치: 캐릭터 머리 + 좌우 상하 랜덤 오프셋
             Vector3 spawnPos = characterHeadTransform.transform.position;
-            spawnPos += new UnityEngine.Vector3(
+            spawnPos += new Vector3(
                 Random.Range(-0.5f, 0.5f), 
                 Random.Range(-0.2f, 0.2f), 
                 0f

@@ -13,7 +13,7 @@ public class ObjectPoolManager : DontDestroySingleton<ObjectPoolManager>
         public int init_count;                  // 초기 생성
         public int max_count;                   // 최대 생성
         public string keyType;                  // 딕셔너리 참조 key
-        public UnityEngine.GameObject obj;    // 생성할 프리팹
+        public GameObject obj;    // 생성할 프리팹
 
         public PoolData()
         {
@@ -56,7 +56,7 @@ public class ObjectPoolManager : DontDestroySingleton<ObjectPoolManager>
     // 현재 상태의 오브젝트 정보
     private Dictionary<string, PoolData> objDatas = new Dictionary<string, PoolData>();
     // key의 값을 오브젝트 이름으로 갖는 큐
-    private Dictionary<string, Queue<UnityEngine.GameObject>> obj_que = new Dictionary<string, Queue<UnityEngine.GameObject>>();
+    private Dictionary<string, Queue<GameObject>> obj_que = new Dictionary<string, Queue<GameObject>>();
     // 오브젝트 이름을 키로 갖는 오브젝트 부모 딕셔너리
     private Dictionary<string, Transform> obj_parents = new Dictionary<string, Transform>();
     private GameState currentPoolState = (GameState)(-1);

@@ -152,7 +152,7 @@ public class HatchProgressUI : MonoBehaviour
             spriteRenderers[i].color = Color.white;
 
         if (ObjectPoolManager.instance != null && !string.IsNullOrEmpty(currentSilhouetteKey))
-            ObjectPoolManager.instance.ReturnObject(currentSilhouetteKey, currentSilhouetteObject, default(Vector3));
+            ObjectPoolManager.instance.ReturnObject(currentSilhouetteKey, currentSilhouetteObject);
         else
             Destroy(currentSilhouetteObject);
 

@@ -152,7 +152,7 @@ public class HatchResultUI : MonoBehaviour
         }
 
         if (ObjectPoolManager.instance != null && !string.IsNullOrEmpty(currentCreatureKey))
-            ObjectPoolManager.instance.ReturnObject(currentCreatureKey, currentCreatureObject, default(Vector3));
+            ObjectPoolManager.instance.ReturnObject(currentCreatureKey, currentCreatureObject);
         else
             Destroy(currentCreatureObject);
 

@@ -62,7 +62,7 @@ public class StageCategoryChooseBtn : MonoBehaviour
     {
         if (this.lockType == StageLockType.Locked)
         {
-            UnityEngine.Debug.Log($"잠긴 스테이지입니다. (분류: {stageCategoryData?.stageCategoryType})");
+            Debug.Log($"잠긴 스테이지입니다. (분류: {stageCategoryData?.stageCategoryType})");
             return;
         }
 
@@ -72,7 +72,7 @@ public class StageCategoryChooseBtn : MonoBehaviour
         }
         else
         {
-            UnityEngine.Debug.LogError("스테이지 정보 누락! 인스펙터의 StageList 배열에 데이터를 하나 이상 추가해주세요.");
+            Debug.LogError("스테이지 정보 누락! 인스펙터의 StageList 배열에 데이터를 하나 이상 추가해주세요.");
         }
     }
 }
