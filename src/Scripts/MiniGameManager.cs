@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// 미니게임을 열고 닫는 책임을 맡는 매니저입니다.
-/// 사용하는 인덱스(0~4)는 moodalType에 해당합니다.
+/// 사용하는 인덱스(0~4)는 MiniGameType에 해당합니다.
 /// Overlay 인스펙터에 추가한 프리팹을 인덱스 순서대로 배열에 연결해주세요.
 /// 0: 숨 불어넣기 (입김 불기)
 /// 1: 온기 나누기
@@ -12,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public class MiniGameManager : Singleton<MiniGameManager>, IGameSetUp
 {
-    public MiniGameUI miniGameUI;                  // 시작메뉴/일시정지/누트 UI 매니저
+    public MiniGameUI miniGameUI;                  // 미니게임 화면(제목, 설명, 진행 게이지) UI
     public MiniGameResultUI miniGameResultUI;      // 미니게임 결과 화면 매니저
     public GameObject[] miniGamePrefabs;           // 미니게임 프리팹을 인덱스 순서대로 입력
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 시작메뉴, 일시정지, 누트 4개의 진행 게이지를 관리합니다.
+/// 미니게임 화면(배경, 제목, 설명, 보상)과 4개의 진행 게이지를 관리합니다.
 /// 미니게임이 시작되면, 시작할 인덱스 번호를 받게됩니다.
 /// 0: 숨 불어넣기 (입김 불기)
 /// 1: 온기 나누기
@@ -14,7 +14,7 @@ using UnityEngine.UI;
 public class MiniGameUI : MonoBehaviour
 {
     public Image backgroundImage;
-    public Image[] gaugeImages;                  // 시작 메뉴, 일시정지, 누트 게이지(순서 중요)
+    public Image[] gaugeImages;                  // 시도마다 채우는 진행 게이지(순서 중요)
     public Image blessingGaugeFull;              // 축복 게이지 전체(가득 찬 이미지)
     public TextMeshProUGUI miniGameTitleTxt;
     public TextMeshProUGUI miniGameDescTxt;
@@ -43,7 +43,7 @@ public class MiniGameUI : MonoBehaviour
         if (miniGameRewardInfoTxt != null)
             miniGameRewardInfoTxt.text = GetRewardTypeText(nurtureData.rewardType);
         if (miniGameRewardValueTxt != null)
-            miniGameRewardValueTxt.text = SetRewardValueTxt(nurtureData.rewardCnt[0], nurtureData.rewardCnt[4]);
+            miniGameRewardValueTxt.text = GetRewardValueTxt(nurtureData.rewardCnt[0], nurtureData.rewardCnt[4]);
     }
 
     public void SetGauge(int idx) { gaugeImages[idx].fillAmount = 1; }
@@ -80,7 +80,7 @@ public class MiniGameUI : MonoBehaviour
             blessingGaugeFull.gameObject.SetActive(isVisible);
     }
 
-    private string SetRewardValueTxt(int min, int max) { return $"+{min}~{max}"; }
+    private string GetRewardValueTxt(int min, int max) { return $"+{min}~{max}"; }
 
     private void ResolveBackgroundImage()
     {

@@ -35,7 +35,7 @@ public class NoteManager : Singleton<NoteManager>, IGameSetUp
 
         // 초기 생성 지점에서 판정 지점까지 이동하는 시간(초) 계산
         double distanceY = Mathf.Abs(JudgeManager.instance.judgePointList[(int)NoteKey.D].transform.position.y - spawnPointList[(int)NoteKey.D].transform.position.y);
-        timingValue = (double)distanceY / (double)noteSpeed;
+        timingValue = distanceY / noteSpeed;
 
         noteSpawner.SetUp();
         SongDB.instance.SetSongData(); // 노트 generation 메서드 실행
@@ -76,7 +76,7 @@ public class NoteManager : Singleton<NoteManager>, IGameSetUp
     {        
         RhythmManager.instance.currentTime = 0;
         
-        for(int i = 0; i<RhythmManager.instance.lintCnt; i++)
+        for(int i = 0; i<RhythmManager.instance.laneCnt; i++)
         {
             noteCoroutineList.Add(StartCoroutine(SongNoteCoroutine((NoteKey)i)));
         }

@@ -12,7 +12,7 @@ public class RhythmManager : Singleton<RhythmManager>, IGameSetUp
 
     public double currentTime;
     public bool isRhythmFinish;
-    public int lintCnt = 4; // 레인 수 (D F J K)
+    public int laneCnt = 4; // 레인 수 (D F J K)
 
     [Header("Scene")]
     public BackGroundSystem backGroundSystem;

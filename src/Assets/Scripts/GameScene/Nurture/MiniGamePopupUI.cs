@@ -48,8 +48,8 @@ public class MiniGamePopupUI : MonoBehaviour
         playRewardInfoText.text = rewardType;
         skipRewardInfoText.text = rewardType;
 
-        playRewardValueText.text = SetRewardValueTxt(NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[0], NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[4]);
-        skipRewardValueText.text = SetRewardValueTxt(NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[0], NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[2]);
+        playRewardValueText.text = GetRewardValueTxt(NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[0], NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[4]);
+        skipRewardValueText.text = GetRewardValueTxt(NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[0], NurtureDB.instance.nurtureDataList[(int)miniGameType].rewardCnt[2]);
 
         startGameCostText.text = NurtureDB.instance.nurtureDataList[(int)miniGameType].playCost.ToString();
         skipGameCostText.text = NurtureDB.instance.nurtureDataList[(int)miniGameType].autoCost.ToString();
@@ -64,7 +64,7 @@ public class MiniGamePopupUI : MonoBehaviour
         }
     }
 
-    public string SetRewardValueTxt(int min, int max)
+    public string GetRewardValueTxt(int min, int max)
     {
         return string.Format("+{0}~{1}", min, max);
     }
