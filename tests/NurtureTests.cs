@@ -190,6 +190,22 @@ public class NurtureTests
         ResultCounts(1, 1, 1, 1);
     }
 
+    // Reading started again mid-pattern: only the new round's flashes show, each flashDuration long.
+    [Fact]
+    public void ReadingStartedAgainMidPatternStopsTheOldFlashes()
+    {
+        Enter();
+        Play(3);
+        ReadingMiniGame game = Game.Find<ReadingMiniGame>();
+        Host.Step(30);
+        game.StartMiniGame();
+        List<int> flashes = new List<int> { 0 };
+        for (int frame = 0; frame < 200; frame++, Host.Step())
+            if (game.promptIndicator.activeSelf) flashes[^1]++; else if (flashes[^1] > 0) flashes.Add(0);
+        Assert.Equal(4, flashes.Count(f => f > 0));
+        Assert.All(flashes, f => Assert.True(f <= Math.Ceiling(game.flashDuration * 60)));
+    }
+
     // Blessing: 6, 4 and 3 presses in the first three seconds, then none: graded each second; the blessing gauge fills.
     [Fact]
     public void BlessingGradesEachSecondsPresses()

@@ -44,7 +44,7 @@ public class ReadingMiniGame : MonoBehaviour
         isPlaying = true;
 
         if (gameCoroutine != null)
-            StopCoroutine(gameCoroutine);
+            StopAllCoroutines();
 
         gameCoroutine = StartCoroutine(GameRoutine());
     }
