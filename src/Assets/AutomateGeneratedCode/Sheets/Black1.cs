@@ -64,7 +64,8 @@ namespace SongDB_Sheet
 			if (savedData != null)
 			{
 				var data = JsonConvert.DeserializeObject<ReadSpreadSheetResult>(savedData);
-				CommonLoad(data.jsonObject, forceReload);
+				if (CommonLoad(data.jsonObject, forceReload).Item1 == null)
+					return;
 				if (!isLoaded)
 				{
 					isLoaded = true;

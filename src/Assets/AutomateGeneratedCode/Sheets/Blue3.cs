@@ -64,7 +64,8 @@ namespace SongDB_Sheet
 			if(jsonDataString != null)
 			{
 				ReadSpreadSheetResult jsonData = JsonConvert.DeserializeObject<ReadSpreadSheetResult>(jsonDataString);
-				CommonLoad(jsonData.jsonObject, forceReload);
+				if (CommonLoad(jsonData.jsonObject, forceReload).Item1 == null)
+					return;
 
 				if(isLoaded == false)
 				{

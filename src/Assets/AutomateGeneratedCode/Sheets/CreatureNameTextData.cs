@@ -65,7 +65,8 @@ namespace TextDB_Sheet
 			if (savedData != null)
 			{
 				var data = JsonConvert.DeserializeObject<ReadSpreadSheetResult>(savedData);
-				CommonLoad(data.jsonObject, forceReload);
+				if (CommonLoad(data.jsonObject, forceReload).Item1 == null)
+					return;
 				if (!isLoaded)
 				{
 					isLoaded = true;

@@ -45,7 +45,9 @@ namespace MinigameDB_Sheet {
             string jsonStr = reader.ReadData("MinigameDB_Sheet");
             if ((jsonStr != null)) {
                 GoogleSheet.Protocol.v2.Res.ReadSpreadSheetResult sheet = Newtonsoft.Json.JsonConvert.DeserializeObject<GoogleSheet.Protocol.v2.Res.ReadSpreadSheetResult>(jsonStr);
-                CommonLoad(sheet.jsonObject, forceReload);
+                if ((CommonLoad(sheet.jsonObject, forceReload).Item1 == null)) {
+                    return;
+                }
                 if ((isLoaded == false)) {
                     isLoaded = true;
                 }

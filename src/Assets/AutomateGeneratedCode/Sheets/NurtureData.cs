@@ -51,7 +51,9 @@ namespace NurtureDB_Sheet {
             string jsonStr = reader.ReadData("NurtureDB_Sheet");
             if ((jsonStr != null)) {
                 GoogleSheet.Protocol.v2.Res.ReadSpreadSheetResult sheet = Newtonsoft.Json.JsonConvert.DeserializeObject<GoogleSheet.Protocol.v2.Res.ReadSpreadSheetResult>(jsonStr);
-                CommonLoad(sheet.jsonObject, forceReload);
+                if ((CommonLoad(sheet.jsonObject, forceReload).Item1 == null)) {
+                    return;
+                }
                 if ((isLoaded == false)) {
                     isLoaded = true;
                 }

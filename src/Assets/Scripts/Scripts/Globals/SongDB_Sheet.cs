@@ -43,7 +43,7 @@ namespace SongDB_Sheet
             if (jsonData == null) { return; }
 
              var bufReadData = Newtonsoft.Json.JsonConvert.DeserializeObject<GoogleSheet.Protocol.v2.Res.ReadSpreadSheetResult>(jsonData);
-             CommonLoad(bufReadData.jsonObject, forceReload);
+             if (CommonLoad(bufReadData.jsonObject, forceReload).Item1 == null) { return; }
 
              if(!isLoaded) { isLoaded = true; }
          }
@@ -230,7 +230,7 @@ namespace SongDB_Sheet
             if (jsonData == null) { return; }
 
              var bufReadData = Newtonsoft.Json.JsonConvert.DeserializeObject<GoogleSheet.Protocol.v2.Res.ReadSpreadSheetResult>(jsonData);
-             CommonLoad(bufReadData.jsonObject, forceReload);
+             if (CommonLoad(bufReadData.jsonObject, forceReload).Item1 == null) { return; }
 
              if(!isLoaded) { isLoaded = true; }
          }
