@@ -178,6 +178,7 @@ public static partial class Scenes
     {
         SpriteRenderer sr = Add<SpriteRenderer>(name, parent);
         sr.sprite = Art(name);
+        sr.drawMode = SpriteDrawMode.Sliced;
         sr.size = new Vector2(width, height);
         sr.transform.localScale = new Vector3(scale, scale, 1f);
         return sr.transform;

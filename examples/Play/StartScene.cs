@@ -43,6 +43,7 @@ public static partial class Scenes
         GameObject prefab = Host.MakePrefab("RhythmNote", typeof(Note));
         SpriteRenderer sr = Obj("NoteSprite", prefab.transform).AddComponent<SpriteRenderer>();
         sr.sprite = Art("note");
+        sr.drawMode = SpriteDrawMode.Sliced;
         sr.size = new Vector2(1f, 0.3f);
         prefab.GetComponent<Note>().srNoteSprite = sr;
         return prefab;

@@ -20,12 +20,15 @@ namespace UnityEngine
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
+    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+
     public class SpriteRenderer : Renderer
     {
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] bool m_FlipX;
         [SerializeField] Vector2 m_Size = Vector2.one;
+        [SerializeField] SpriteDrawMode m_DrawMode;
 
         // Assigning a sprite takes its size, as a simple-mode SpriteRenderer does.
         public Sprite sprite
@@ -36,14 +39,16 @@ namespace UnityEngine
         public Color color { get => m_Color; set => m_Color = value; }
         public bool flipX { get => m_FlipX; set => m_FlipX = value; }
         public Vector2 size { get => m_Size; set => m_Size = value; }
+        public SpriteDrawMode drawMode { get => m_DrawMode; set => m_DrawMode = value; }
 
-        // Centred on the object, size x lossyScale.
+        // Centred on the object, x lossyScale: the sprite's own size in Simple mode, else size.
         public override Bounds bounds
         {
             get
             {
                 var s = transform.lossyScale;
-                return new Bounds(transform.position, new Vector3(System.Math.Abs(m_Size.x * s.x), System.Math.Abs(m_Size.y * s.y), 0f));
+                var size = m_DrawMode == SpriteDrawMode.Simple && !(m_Sprite is null) ? m_Sprite.size : m_Size;
+                return new Bounds(transform.position, new Vector3(System.Math.Abs(size.x * s.x), System.Math.Abs(size.y * s.y), 0f));
             }
         }
     }
