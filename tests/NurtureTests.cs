@@ -203,7 +203,7 @@ public class NurtureTests
         for (int frame = 0; frame < 200; frame++, Host.Step())
             if (game.promptIndicator.activeSelf) flashes[^1]++; else if (flashes[^1] > 0) flashes.Add(0);
         Assert.Equal(4, flashes.Count(f => f > 0));
-        Assert.All(flashes, f => Assert.True(f <= Math.Ceiling(game.flashDuration * 60)));
+        Assert.All(flashes, f => Assert.True(f <= Math.Ceiling(game.flashDuration / Host.FrameStep)));
     }
 
     // Blessing: 6, 4 and 3 presses in the first three seconds, then none: graded each second; the blessing gauge fills.

@@ -20,7 +20,7 @@ namespace UnityEngine
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+    public enum SpriteDrawMode { Simple = 0, Sliced = 1 }
 
     public class SpriteRenderer : Renderer
     {
